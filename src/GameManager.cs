@@ -120,10 +120,9 @@ public class GameManager : MonoBehaviour
             case 6://AdsResultCode.kAdsRewardCanceled
                 break;
             case 7://AdsResultCode.kAdsRewardShowFinished
+                GameLive();
                 break;
             case 8://AdsResultCode.kAdsRewardFailedToShow
-                // Only code 8 acts here: the player is revived when the reward ad fails to show.
-                GameLive();
                 break;
 
             default:

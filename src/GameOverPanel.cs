@@ -20,8 +20,7 @@ public class GameOverPanel : MonoBehaviour {
         {
             PlayerPrefs.SetInt("hisScore",gm.Score);
         }
-        // Shows the best score as it was before this run, even when this run beat it.
-        hisScoreText.text = max +string.Empty;
+        hisScoreText.text = PlayerPrefs.GetInt("hisScore") + string.Empty;
     }
 	
 	// Update is called once per frame
