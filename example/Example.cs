@@ -18,7 +18,14 @@ public static class Example
         Load(args.Length > 0 ? int.Parse(args[0]) : Environment.TickCount);
         for (string line; (line = Console.ReadLine()) != null;)
         {
-            Run(line);
+            try
+            {
+                Run(line);
+            }
+            catch (Exception e)
+            {
+                Console.WriteLine(e.GetType().Name + ": " + e.Message);
+            }
         }
     }
 
