@@ -7,8 +7,8 @@ public class GameOverPanel : MonoBehaviour {
     public Text scoreText;
     public Text hisScoreText;
     private GameManager gm;
-    // Use this for initialization
-    void Start ()
+    // Runs each time the panel is shown
+    void OnEnable ()
     {
         // Needs an object named exactly "GameManager" in the scene.
         gm = GameObject.Find("GameManager").GetComponent<GameManager>();

@@ -43,7 +43,17 @@ public class GameObject : Object
         PlayerLoop.scene.Add(this);
     }
 
-    public void SetActive(bool value) => activeSelf = value;
+    // Shown again, its behaviours hear OnEnable.
+    public void SetActive(bool value)
+    {
+        bool shown = value && !activeSelf;
+        activeSelf = value;
+        if (shown)
+        {
+            SendMessage("OnEnable", null);
+        }
+    }
+
     public T GetComponent<T>() => components.OfType<T>().FirstOrDefault();
     public static GameObject Find(string name) => PlayerLoop.scene.FirstOrDefault(g => g.activeSelf && g.name == name);
     public static GameObject[] FindGameObjectsWithTag(string tag) => PlayerLoop.scene.Where(g => g.activeSelf && g.tag == tag).ToArray();

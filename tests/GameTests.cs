@@ -107,6 +107,8 @@ public class GameTests
         Assert.Throws<KeyNotFoundException>(() => Example.Run("sdk {\"msg\":\"no code\"}"));
         Example.Run("wait 60");
         score = gm.Score;
+        GameOverPanel panel = gm.gameOverPanel.GetComponent<GameOverPanel>();
+        Assert.Equal((score + "", true), (panel.scoreText.text, PlayerPrefs.GetInt("hisScore") >= score));
         Example.Run("reward");
         Assert.Equal((State.GAMING, score, 1f), (gm.State, gm.Score, Time.timeScale));
     }
