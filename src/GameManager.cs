@@ -335,7 +335,7 @@ public class GameManager : MonoBehaviour
         
     }
     /// <summary>回复游戏</summary>
-    public void ResueeGame()
+    public void ResumeGame()
     {
         if (anyads.isAdTypeSupported(AdsType.AD_TYPE_FULLSCREEN))
         {

@@ -30,7 +30,7 @@ public class GamePanel : MonoBehaviour {
     {
         pauseButton.gameObject.SetActive(true);
         resumeButton.gameObject.SetActive(false);
-        gm.ResueeGame();
+        gm.ResumeGame();
     }
 
 }
